@@ -13,8 +13,8 @@ namespace Planet.Utility
 			try
 			{
 				string AssemblyAbsPath = "";
-				AssemblyAbsPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase.ToString());
-				if (AssemblyAbsPath.Substring(0, 6)=="file:\\")
+				AssemblyAbsPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase.ToString()).LocalPath);
+				if (AssemblyAbsPath.StartsWith("file:\\"))
 					AssemblyAbsPath = AssemblyAbsPath.Substring(6);
 				if (AssemblyAbsPath.Substring(AssemblyAbsPath.Length-1, 1) 
 					!= Convert.ToString(Path.DirectorySeparatorChar))
