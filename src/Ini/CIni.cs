@@ -125,7 +125,14 @@ namespace Planet.Utility.Ini
 		
 		public static string GetSpaceChars()
 		{
-			return CIniValueItem.WHITESPACE_STRING;
+			try
+			{
+				return CIniValueItem.WHITESPACE_STRING;
+			}
+			catch
+			{
+				throw;
+			}
 		}
 		
 		public static string GetLineTerminator()
