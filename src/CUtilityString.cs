@@ -49,7 +49,8 @@ namespace Planet.Utility
 				for (int i=0; i<Length; i++)
 				{
 					Random.GetBytes(RandomBytes);
-					int RandomInt = 32 + (int)(BitConverter.ToUInt32(RandomBytes, 0) % (65536 - 32));
+					int RandomInt = 32 + (int)(BitConverter.ToUInt32(RandomBytes, 0) % (65536 - 32 - 0x800));
+					if (RandomInt >= 0xD800) RandomInt += 0x800;	//Skip the surrogates (0xD800 to 0xDFFF), so the string stays valid UTF-16
 					StringBuilder.Append(Convert.ToChar(RandomInt));
 				}
 

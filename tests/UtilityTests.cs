@@ -46,6 +46,7 @@ namespace Planet.Utility.Tests
 			Assert.Equal("path/", CUtilityString.AddSucceeding("path/", "/"));
 			Assert.Equal("/", CUtilityString.AddSucceeding(null, "/"));
 			Assert.Equal(12, CUtilityString.GetRandomString(12).Length);
+			Assert.DoesNotContain(CUtilityString.GetRandomString(1000), char.IsSurrogate);
 			Assert.Equal("O''Brien", CUtilityString.SqlEncode("O'Brien"));
 		}
 
