@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Security.Cryptography;
+using System.Text;
 using Planet.Utility.Security;
 using Xunit;
 
@@ -55,7 +56,7 @@ namespace Planet.Utility.Tests
 		public void HashesTextWithMd5()
 		{
 			Assert.Equal("kAFQmDzST7DWlj99KOF/cg==", CCryptoProviderSymmetric.ComputeMD5HashBase64("abc"));
-			Assert.Equal(CCryptoProviderSymmetric.ComputeMD5Hash("abc"), CCryptoProviderSymmetric.ComputeMD5Hash("abc"));
+			Assert.Equal(Convert.FromBase64String("kAFQmDzST7DWlj99KOF/cg=="), Encoding.Latin1.GetBytes(CCryptoProviderSymmetric.ComputeMD5Hash("abc")));
 			Assert.NotEqual(CCryptoProviderSymmetric.ComputeMD5Hash("abc"), CCryptoProviderSymmetric.ComputeMD5Hash("abd"));
 		}
 

@@ -179,7 +179,7 @@ namespace Planet.Utility.Security {
 		public static string ComputeMD5Hash(string Source)
 		{
 			MD5CryptoServiceProvider MD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-			return Encoding.UTF8.GetString(MD5CryptoServiceProvider.ComputeHash(Encoding.UTF8.GetBytes(Source)));
+			return Encoding.Latin1.GetString(MD5CryptoServiceProvider.ComputeHash(Encoding.UTF8.GetBytes(Source)));
 		}
 
 		public static string ComputeMD5HashBase64(string Source)
