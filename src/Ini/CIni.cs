@@ -8,14 +8,6 @@ namespace Planet.Utility.Ini
 	public class CIni
 	{
 		public const char COMMENT_DELIMITER = ';';
-		public const char COMMENT_CHAR = COMMENT_DELIMITER;
-		public const char DELIMITER_CHAR = CIniKeyItem.VALUE_DELIMITER;
-		public const char STRING_CHAR = CIniValueItem.QUOTE_DELIMITER;
-		public const char HORIZONTAL_TAB_CHAR = '\t';
-		public const char LINE_FEED_CHAR = '\n';
-		public const char CARRIAGE_RETURN_CHAR = '\r';
-		public const char VERTICAL_TAB_CHAR = '\v';
-		public const char FORM_FEED_CHAR = '\f';
 		public static readonly char[] INVALID_COMMENT_CHARS = new char[] {'\n', '\r'};
 		
 		public enum LINE_TERMINATOR : uint
@@ -116,18 +108,6 @@ namespace Planet.Utility.Ini
 				}
 
 				return Value.Replace("\\\"", "\"");
-			}
-			catch
-			{
-				throw;
-			}
-		}
-		
-		public static string GetSpaceChars()
-		{
-			try
-			{
-				return CIniValueItem.WHITESPACE_STRING;
 			}
 			catch
 			{

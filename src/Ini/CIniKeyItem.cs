@@ -7,7 +7,6 @@ namespace Planet.Utility.Ini
 	public class CIniKeyItem
 	{
 		public const char KEY_VALUE_DELIMITER = '=';
-		public const char NAME_VALUE_SEPARATOR = KEY_VALUE_DELIMITER;
 		public const char VALUE_DELIMITER = ',';
 		public static readonly char[] INVALID_KEY_NAME_CHARS = new char[] { KEY_VALUE_DELIMITER, VALUE_DELIMITER, CIni.COMMENT_DELIMITER, CIniValueItem.QUOTE_DELIMITER, SPACE, '\t', '\n', '\r', '\v', '\f' };
 		protected const char SPACE = ' ';

@@ -150,7 +150,7 @@ namespace Planet.Utility.Ini{
 
 				//Match key name:
 				int children;
-				if ((children=_Line.IndexOf(CIniKeyItem.NAME_VALUE_SEPARATOR))>0)
+				if ((children=_Line.IndexOf(CIniKeyItem.KEY_VALUE_DELIMITER))>0)
 				{
 					//index>=0 is the definition of sucess
 					//index>0 requires at least one char in key name
@@ -187,7 +187,7 @@ namespace Planet.Utility.Ini{
 				Init();
 
 				int comment;
-				comment = _Line.IndexOf(CIni.COMMENT_CHAR);
+				comment = _Line.IndexOf(CIni.COMMENT_DELIMITER);
 				if (comment==0)
 				{
 					//_Line contains the comment char and
@@ -225,7 +225,7 @@ namespace Planet.Utility.Ini{
 					Init();
 
 					int comment;
-					comment = _Line.IndexOf(CIni.COMMENT_CHAR, savedIndex+savedLength);
+					comment = _Line.IndexOf(CIni.COMMENT_DELIMITER, savedIndex+savedLength);
 					if (comment>-1)
 					{
 						//Comment char found
@@ -271,7 +271,7 @@ namespace Planet.Utility.Ini{
 
 					_Values = new ArrayList();
 
-					int startOfValues = _Line.IndexOf(CIniKeyItem.NAME_VALUE_SEPARATOR, savedIndex+savedLength)+1;		//Set index to the leading char
+					int startOfValues = _Line.IndexOf(CIniKeyItem.KEY_VALUE_DELIMITER, savedIndex+savedLength)+1;		//Set index to the leading char
 					if (startOfValues>=_Line.Length)
 					{
 						//Nothing follows the separator
@@ -286,9 +286,9 @@ namespace Planet.Utility.Ini{
 						{
 							if (!isEscaped)
 							{
-								if ((_Line[i]==CIni.DELIMITER_CHAR)||
-									(_Line[i]==CIni.COMMENT_CHAR)||
-									((i==_Line.Length-1)&&(CIni.GetSpaceChars().IndexOf(_Line[i])>-1)))
+								if ((_Line[i]==CIniKeyItem.VALUE_DELIMITER)||
+									(_Line[i]==CIni.COMMENT_DELIMITER)||
+									((i==_Line.Length-1)&&(CIniValueItem.WHITESPACE_STRING.IndexOf(_Line[i])>-1)))
 								{
 									//_Line contains delimiter char or comment char or
 									//end of line contains space chars
@@ -296,9 +296,9 @@ namespace Planet.Utility.Ini{
 								}
 							}
 
-							if ((CIni.GetSpaceChars().IndexOf(_Line[i])==-1)&&
-								(_Line[i]!=CIni.DELIMITER_CHAR)&&
-								(_Line[i]!=CIni.COMMENT_CHAR))
+							if ((CIniValueItem.WHITESPACE_STRING.IndexOf(_Line[i])==-1)&&
+								(_Line[i]!=CIniKeyItem.VALUE_DELIMITER)&&
+								(_Line[i]!=CIni.COMMENT_DELIMITER))
 							{
 								//Checked characters are not considered space,
 								//line terminator, delimiter or comment
@@ -306,7 +306,7 @@ namespace Planet.Utility.Ini{
 								cache = new StringBuilder(string.Empty);
 								inCache = true;
 
-								if (_Line[i]==CIni.STRING_CHAR)
+								if (_Line[i]==CIniValueItem.QUOTE_DELIMITER)
 								{
 									//Start of string
 									isEscaped = true;
@@ -334,7 +334,7 @@ namespace Planet.Utility.Ini{
 							}
 							else
 							{
-								if (_Line[i]==CIni.DELIMITER_CHAR)
+								if (_Line[i]==CIniKeyItem.VALUE_DELIMITER)
 								{
 									isEscaped=false;
 									endOfMatch = i;
@@ -345,14 +345,14 @@ namespace Planet.Utility.Ini{
 										_Values.Add(new CIniValueItem(string.Empty, false));
 									}
 								}
-								else if (_Line[i]==CIni.COMMENT_CHAR)
+								else if (_Line[i]==CIni.COMMENT_DELIMITER)
 								{
 									//End on Trailing comment
 									break;
 								}
 							}
 
-							if ((startOfMatch==-1)&&(CIni.GetSpaceChars().IndexOf(_Line[i])==-1))
+							if ((startOfMatch==-1)&&(CIniValueItem.WHITESPACE_STRING.IndexOf(_Line[i])==-1))
 							{
 								//Start of match not set and
 								//Characters are not considered space,
@@ -367,7 +367,7 @@ namespace Planet.Utility.Ini{
 							{
 								//End on End of String
 
-								if (_Line[i]==CIni.STRING_CHAR)
+								if (_Line[i]==CIniValueItem.QUOTE_DELIMITER)
 								{
 									if ((_Line[i-1]!='\\')||		//Check if previously predecessed by escape, always false on first char, loop terminated anyway
 										(i==_Line.Length-1))	//To check that our '\' is not predecessing the EOF itself
@@ -412,13 +412,13 @@ namespace Planet.Utility.Ini{
 								//End on Last Delimiter, Last Element or Comment
 
 								if (
-									(_Line[i]==CIni.DELIMITER_CHAR)||
-									(_Line[i]==CIni.COMMENT_CHAR)||
+									(_Line[i]==CIniKeyItem.VALUE_DELIMITER)||
+									(_Line[i]==CIni.COMMENT_DELIMITER)||
 									(i==_Line.Length-1)
 									)
 								{
-									if ((_Line[i]!=CIni.DELIMITER_CHAR)&&
-										(_Line[i]!=CIni.COMMENT_CHAR)&&
+									if ((_Line[i]!=CIniKeyItem.VALUE_DELIMITER)&&
+										(_Line[i]!=CIni.COMMENT_DELIMITER)&&
 										(i==_Line.Length-1))
 									{
 										cache.Append(_Line[i]);
@@ -429,7 +429,7 @@ namespace Planet.Utility.Ini{
 										int lastNonSpace=-1;
 										int normalLastIndex;
 
-										if ((_Line[i]==CIni.DELIMITER_CHAR)||(_Line[i]==CIni.COMMENT_CHAR))
+										if ((_Line[i]==CIniKeyItem.VALUE_DELIMITER)||(_Line[i]==CIni.COMMENT_DELIMITER))
 										{
 											normalLastIndex = i-1;
 										}
@@ -443,7 +443,7 @@ namespace Planet.Utility.Ini{
 										{
 											//Do until first char met an empty (space or line terminator) char
 											//m will be the length to be removed
-											if (CIni.GetSpaceChars().IndexOf(_Line[normalLastIndex-m])==-1)
+											if (CIniValueItem.WHITESPACE_STRING.IndexOf(_Line[normalLastIndex-m])==-1)
 											{
 												//Not found...
 												lastNonSpace = cache.Length-1-m;
@@ -454,7 +454,7 @@ namespace Planet.Utility.Ini{
 										//At least one char removed at end 
 										cache.Remove(lastNonSpace+1, m);
 										
-										if (_Line[i]==CIni.DELIMITER_CHAR)
+										if (_Line[i]==CIniKeyItem.VALUE_DELIMITER)
 										{
 											//Last index is the last char if last char is delimiter
 											endOfMatch = i;
@@ -469,14 +469,14 @@ namespace Planet.Utility.Ini{
 									_Values.Add(new CIniValueItem(cache.ToString(), false));
 									inCache = false;
 
-									if ((_Line[i]==CIni.DELIMITER_CHAR)&&(i==_Line.Length-1))
+									if ((_Line[i]==CIniKeyItem.VALUE_DELIMITER)&&(i==_Line.Length-1))
 									{
 										//Last char is the last delimiter
 										//enter one more dummy value
 										_Values.Add(new CIniValueItem(string.Empty, false));
 									}
 									
-									if (_Line[i]==CIni.COMMENT_CHAR)
+									if (_Line[i]==CIni.COMMENT_DELIMITER)
 									{
 										//End on Trailing Comment
 										break;
@@ -535,7 +535,7 @@ namespace Planet.Utility.Ini{
 					Init();
 
 					int comment;
-					comment = _Line.IndexOf(CIni.COMMENT_CHAR, savedIndex+savedLength);
+					comment = _Line.IndexOf(CIni.COMMENT_DELIMITER, savedIndex+savedLength);
 					if (comment>-1)
 					{
 						//Comment char found

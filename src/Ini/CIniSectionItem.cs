@@ -101,9 +101,9 @@ namespace Planet.Utility.Ini
 	//methods
 		public static readonly char[] INVALID_SECTION_NAME_CHARS =
 			new char[]{SECTION_NAME_PREFIX, SECTION_NAME_POSTFIX,
-				  CIni.DELIMITER_CHAR, CIni.COMMENT_CHAR, CIni.STRING_CHAR,
-				  SPACE, CIni.HORIZONTAL_TAB_CHAR, CIni.LINE_FEED_CHAR,
-				  CIni.CARRIAGE_RETURN_CHAR, CIni.VERTICAL_TAB_CHAR, CIni.FORM_FEED_CHAR};
+				  CIniKeyItem.VALUE_DELIMITER, CIni.COMMENT_DELIMITER, CIniValueItem.QUOTE_DELIMITER,
+				  SPACE, '\t', '\n',
+				  '\r', '\v', '\f'};
 			//We don't allow comment char in a section name: 
 			//This naturaly obliges section comments to comment out rather the section names!
 
@@ -326,7 +326,7 @@ namespace Planet.Utility.Ini
 					if (LeadingComment == null) Text.Append(string.Empty);
 					else
 					{
-						Text.Append(CIni.COMMENT_CHAR);
+						Text.Append(CIni.COMMENT_DELIMITER);
 						Text.Append(LeadingComment);
 					}
 					Text.Append(CIni.GetLineTerminator());
@@ -341,7 +341,7 @@ namespace Planet.Utility.Ini
 				if (Comment != null)
 				{
 					Text.Append(SPACE);
-					Text.Append(CIni.COMMENT_CHAR);
+					Text.Append(CIni.COMMENT_DELIMITER);
 					Text.Append(Comment);
 				}
 
