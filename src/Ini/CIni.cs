@@ -404,8 +404,8 @@ namespace Planet.Utility.Ini
 
 		protected enum PARSE_POS : uint
 		{
-			A = 1,
-			B = 2
+			SECTION_NAME = 1,
+			KEY_NAME = 2
 		}
 		protected void Read(string FileName)
 		{
@@ -417,7 +417,7 @@ namespace Planet.Utility.Ini
 				string		CurrentSectionName = null;
 				string		CurrentKeyName = null;
 		    
-				PARSE_POS	CurrentPos = PARSE_POS.A;
+				PARSE_POS	CurrentPos = PARSE_POS.SECTION_NAME;
 
 				StreamReader	Source = null;
 				
@@ -431,10 +431,10 @@ namespace Planet.Utility.Ini
 						
 						if (IsSectionName)
 						{
-							CurrentPos = PARSE_POS.A;
+							CurrentPos = PARSE_POS.SECTION_NAME;
 						}
 						
-						if (CurrentPos == PARSE_POS.A)
+						if (CurrentPos == PARSE_POS.SECTION_NAME)
 						{
 							if (IsSectionName)
 							{
@@ -449,14 +449,14 @@ namespace Planet.Utility.Ini
 								Comments = null;
 								IsComment = false;
 							
-								CurrentPos = PARSE_POS.B;
+								CurrentPos = PARSE_POS.KEY_NAME;
 							}
 							else
 							{
 								IsComment = true;
 							}
 						}
-						else if (CurrentPos == PARSE_POS.B)
+						else if (CurrentPos == PARSE_POS.KEY_NAME)
 						{
 							if (Match.MatchKeyName())
 							{
