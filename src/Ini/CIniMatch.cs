@@ -114,18 +114,18 @@ namespace Planet.Utility.Ini{
 				Init();
 
 				//Match for section name:
-				int parentOpen, parentClose;
-				parentOpen = _Line.IndexOf(CIniSectionItem.SECTION_NAME_PREFIX);
-				parentClose = _Line.IndexOf(CIniSectionItem.SECTION_NAME_POSTFIX);
-				if ((parentOpen==0) && (parentClose>1))
+				int bracketOpen, bracketClose;
+				bracketOpen = _Line.IndexOf(CIniSectionItem.SECTION_NAME_PREFIX);
+				bracketClose = _Line.IndexOf(CIniSectionItem.SECTION_NAME_POSTFIX);
+				if ((bracketOpen==0) && (bracketClose>1))
 				{
-					//_line contains parents and
-					//The open parent is first char and the closed parent is not adjacent
-					_Value = _Line.Substring(parentOpen+1, parentClose-parentOpen-1).Trim();
+					//_line contains brackets and
+					//The open bracket is first char and the closed bracket is not adjacent
+					_Value = _Line.Substring(bracketOpen+1, bracketClose-bracketOpen-1).Trim();
 
 					if ((_Value.Length>0) && (_Value.IndexOfAny(CIniSectionItem.INVALID_SECTION_NAME_CHARS)==-1))
 					{
-						//0<=length is garanteeded by (parentClose>1)
+						//0<=length is garanteeded by (bracketClose>1)
 						//IndexOfAny() fails for indeterminately many matches
 						_Index = _Line.IndexOf(_Value);
 						_Success = true;
@@ -149,15 +149,15 @@ namespace Planet.Utility.Ini{
 				Init();
 
 				//Match key name:
-				int children;
-				if ((children=_Line.IndexOf(CIniKeyItem.KEY_VALUE_DELIMITER))>0)
+				int separator;
+				if ((separator=_Line.IndexOf(CIniKeyItem.KEY_VALUE_DELIMITER))>0)
 				{
 					//index>=0 is the definition of sucess
 					//index>0 requires at least one char in key name
 					//_Line contains the = char and
 					//there is a chance of existence of key name
 					//existence of key name is infered to the number of characters preceding the = char
-					_Value = _Line.Substring(0, children).Trim();
+					_Value = _Line.Substring(0, separator).Trim();
 
 					if (_Value.Length>0 &&
 						(_Value.IndexOfAny(CIniKeyItem.INVALID_KEY_NAME_CHARS)==-1))
@@ -265,7 +265,7 @@ namespace Planet.Utility.Ini{
 					int startOfMatch = -1;
 					int endOfMatch = -1;
 
-					bool isEscaped = false;
+					bool isQuoted = false;
 					bool inCache = false;
 					StringBuilder cache = null;
 
@@ -284,7 +284,7 @@ namespace Planet.Utility.Ini{
 					{
 						if (!inCache)
 						{
-							if (!isEscaped)
+							if (!isQuoted)
 							{
 								if ((_Line[i]==CIniKeyItem.VALUE_DELIMITER)||
 									(_Line[i]==CIni.COMMENT_DELIMITER)||
@@ -309,7 +309,7 @@ namespace Planet.Utility.Ini{
 								if (_Line[i]==CIniValueItem.QUOTE_DELIMITER)
 								{
 									//Start of string
-									isEscaped = true;
+									isQuoted = true;
 
 									if (i==_Line.Length-1)
 									{
@@ -321,7 +321,7 @@ namespace Planet.Utility.Ini{
 								}
 								else
 								{
-									isEscaped=false;
+									isQuoted=false;
 									cache.Append(_Line[i]);
 
 									if (i==_Line.Length-1)
@@ -336,7 +336,7 @@ namespace Planet.Utility.Ini{
 							{
 								if (_Line[i]==CIniKeyItem.VALUE_DELIMITER)
 								{
-									isEscaped=false;
+									isQuoted=false;
 									endOfMatch = i;
 
 									if (i==_Line.Length-1)
@@ -363,7 +363,7 @@ namespace Planet.Utility.Ini{
 						}
 						else
 						{
-							if (isEscaped)
+							if (isQuoted)
 							{
 								//End on End of String
 
