@@ -369,13 +369,13 @@ namespace Planet.Utility.Ini{
 
 								if (_Line[i]==CIniValueItem.QUOTE_DELIMITER)
 								{
-									if ((_Line[i-1]!='\\')||		//Check if previously predecessed by escape, always false on first char, loop terminated anyway
+									if ((_Line[i-1]!=CIniValueItem.ESCAPE)||		//Check if previously predecessed by escape, always false on first char, loop terminated anyway
 										(i==_Line.Length-1))	//To check that our '\' is not predecessing the EOF itself
 									{
 										//Not predecessed by escape or Next char is EOF, thus it is the end of the value
 
 										if ((i==_Line.Length-1)&&	
-											(_Line[i-1]=='\\'))
+											(_Line[i-1]==CIniValueItem.ESCAPE))
 										{
 											//We don't need '\' anymore so we append the index
 											//preceding our escaped character.

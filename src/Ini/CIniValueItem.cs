@@ -6,7 +6,7 @@ namespace Planet.Utility.Ini
 	{
 		public const char QUOTE_DELIMITER	= '"';
 		public const char ESCAPE			= '\\';				// BACKSLASH only reserved for escaping a quote in a quoted value
-		public static readonly char[] COMPEL_QUOTE_DELIMITER = new char[] { ',', ';' };
+		public static readonly char[] COMPEL_QUOTE_DELIMITER = new char[] { CIniKeyItem.VALUE_DELIMITER, CIni.COMMENT_DELIMITER };
 		public const string WHITESPACE_STRING = " \t\n\r\v\f";
 		
 		protected bool _IsQuoted;
