@@ -13,7 +13,7 @@ namespace Planet.Utility
 			try
 			{
 				string AssemblyAbsPath = "";
-				AssemblyAbsPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase.ToString()).LocalPath);
+				AssemblyAbsPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
 				if (AssemblyAbsPath.StartsWith("file:\\"))
 					AssemblyAbsPath = AssemblyAbsPath.Substring(6);
 				if (AssemblyAbsPath.Substring(AssemblyAbsPath.Length-1, 1) 
